@@ -315,8 +315,6 @@ public class GameManager : MonoBehaviour
         Emotion = 0f;
         Reconnect = 0;
         NextText = "";
-        // The console's editor colour is stored so Update can change only its alpha.
-        Console = ConBack.color;
         MediCover.SetActive(false);
         IntroContent.SetActive(false);
         StoryContent.SetActive(true);
@@ -329,6 +327,8 @@ public class GameManager : MonoBehaviour
         MediCover.SetActive(true);
         IntroContent.SetActive(true);
         StoryContent.SetActive(false);
+        // The console's editor colour is stored before the first Update, so Update changes only its alpha.
+        Console = ConBack.color;
 
         CalmDirty = false;
         ScaredDirty = false;
