@@ -126,10 +126,15 @@ public static class Host {
         ts.TargetCheck = target;
     }
 
+    /// <summary>The line at this index under ContentGO.</summary>
+    public static RoomManager Line( GameManager gm, int index ) {
+        return gm.ContentGO.transform.GetChild( index ).gameObject.GetComponent<RoomManager>();
+    }
+
     /// <summary>The newest line under ContentGO, or null before the story starts.</summary>
     public static RoomManager Newest( GameManager gm ) {
-        Transform content = gm.ContentGO.transform;
-        return content.childCount == 0 ? null : content.GetChild( content.childCount - 1 ).gameObject.GetComponent<RoomManager>();
+        int count = gm.ContentGO.transform.childCount;
+        return count == 0 ? null : Line( gm, count - 1 );
     }
 
     static bool HasButtons( RoomManager rm ) {
@@ -172,9 +177,8 @@ public static class Host {
     }
 
     static int PrintNew( GameManager gm, int printed ) {
-        Transform content = gm.ContentGO.transform;
-        for( ; printed < content.childCount; ++printed ) {
-            RoomManager rm = content.GetChild( printed ).gameObject.GetComponent<RoomManager>();
+        for( ; printed < gm.ContentGO.transform.childCount; ++printed ) {
+            RoomManager rm = Line( gm, printed );
             Console.WriteLine( rm.System ? "  >> " + rm.MainText.text : Environment.NewLine + rm.MainText.text );
             for( int i = 0; i < rm.Options.Length; ++i ) {
                 if( rm.Options[i].activeSelf ) Console.WriteLine( "  " + ( i + 1 ) + ". " + rm.OptionTexts[i].text );

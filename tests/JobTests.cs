@@ -15,8 +15,7 @@ public class JobTests {
     RoomManager Newest => Host.Newest( gm );
 
     List<RoomManager> Lines() {
-        Transform content = gm.ContentGO.transform;
-        return Enumerable.Range( 0, content.childCount ).Select( i => content.GetChild( i ).gameObject.GetComponent<RoomManager>() ).ToList();
+        return Enumerable.Range( 0, gm.ContentGO.transform.childCount ).Select( i => Host.Line( gm, i ) ).ToList();
     }
 
     List<string> Texts( int from ) => Lines().Skip( from ).Select( rm => rm.MainText.text ).ToList();
@@ -29,10 +28,15 @@ public class JobTests {
         PlayerLoop.Frame( 1f );
     }
 
-    void Login() {
+    // Puts every box right and presses Login, after the first frame has started the scene.
+    void ClickLogin() {
         PlayerLoop.Frame( 1f );
         foreach( TestScript ts in Boxes ) ts.Check.isOn = ts.TargetCheck;
         gm.LoginClicked();
+    }
+
+    void Login() {
+        ClickLogin();
         Settle();
     }
 
@@ -239,9 +243,7 @@ public class JobTests {
     [Fact]
     public void Job7_ConsoleIsOpaqueFlickersOrClearAndKeepsItsColour() {
         Color own = gm.ConBack.color;
-        PlayerLoop.Frame( 1f );
-        foreach( TestScript ts in Boxes ) ts.Check.isOn = ts.TargetCheck;
-        gm.LoginClicked();
+        ClickLogin();
         PlayerLoop.Frame( 1f );
         Assert.Equal( 1f, gm.ConBack.color.a );
         SameColor( own, gm.ConBack.color );
@@ -261,9 +263,7 @@ public class JobTests {
 
     [Fact]
     public void Job8_ClicksConnectsAndBeepsSound() {
-        PlayerLoop.Frame( 1f );
-        foreach( TestScript ts in Boxes ) ts.Check.isOn = ts.TargetCheck;
-        gm.LoginClicked();
+        ClickLogin();
         Assert.True( gm.ButtonClick.isPlaying );
         Assert.Equal( gm.ConnectLong, gm.ConnectNoise.clip );
         Assert.True( gm.ConnectNoise.isPlaying );
