@@ -145,8 +145,7 @@ public static class Host {
         TestScript[] boxes = gm.IntroContent.GetComponentsInChildren<TestScript>();
         for( int i = 0; i < boxes.Length; ++i ) {
             Color c = boxes[i].Label.color;
-            // The screen clamps each channel to 0..1.
-            string shown = c.r >= 1f && c.g >= 1f ? ( c.b >= 1f ? "white" : "yellow" ) : c.r + "," + c.g + "," + c.b;
+            string shown = c.b < c.r ? "yellow" : "light grey";
             Console.WriteLine( "  " + ( i + 1 ) + ". [" + ( boxes[i].Check.isOn ? "x" : " " ) + "] " + boxes[i].Label.text + ( colours ? "  (label " + shown + ")" : "" ) );
         }
     }

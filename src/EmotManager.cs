@@ -37,7 +37,7 @@ public class EmotManager : MonoBehaviour
     void Start()
     {
         // Starting at a random point of the clip keeps the many tiles from pulsing in step.
-        pulseanim.Play( "High", 0, Random.Range( 0f, pulseanim.GetCurrentAnimatorStateInfo(0).length ) ); // play a part of the animation 
+        pulseanim.Play( "High", 0, Random.Range( 0f, 1f ) ); // play a part of the animation 
 
         // Twelve sprite groups: four per dream for three dreams, so Sprites needs at least 12
         // entries and MaxDist and MaxRot at least 3.

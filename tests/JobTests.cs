@@ -67,12 +67,12 @@ public class JobTests {
         gm.LoginClicked();
         Assert.True( gm.IntroContent.activeSelf );
         Assert.False( gm.StoryContent.activeSelf );
-        Assert.Equal( new Color( 255f, 255f, 0f ), mustTick.Label.color );
-        Assert.Equal( new Color( 255f, 255f, 0f ), mustStayClear.Label.color );
+        Assert.Equal( new Color( 1f, 1f, 0f ), mustTick.Label.color );
+        Assert.Equal( new Color( 1f, 1f, 0f ), mustStayClear.Label.color );
 
         foreach( TestScript ts in Boxes ) ts.Check.isOn = ts.TargetCheck;
         gm.LoginClicked();
-        Assert.Equal( new Color( 241f, 241f, 241f ), mustTick.Label.color );
+        Assert.Equal( new Color( 241f / 255f, 241f / 255f, 241f / 255f ), mustTick.Label.color );
         Assert.False( gm.MediCover.activeSelf );
         Assert.False( gm.IntroContent.activeSelf );
         Assert.True( gm.StoryContent.activeSelf );
@@ -213,6 +213,7 @@ public class JobTests {
 
     [Fact]
     public void Job6_TilesShowTheDreamsGroupsByMood() {
+        gm.EmotPrefab.GetComponent<EmotManager>().pulseanim.clipLength = 2.5f;
         Login();
         Pick( 1, 3 );
         PlayerLoop.Frame( 1f );
@@ -221,6 +222,8 @@ public class JobTests {
         EmotManager[] tiles = gm.EmotsGO.GetComponentsInChildren<EmotManager>();
         Assert.Equal( 15, tiles.Length );
         Assert.Equal( 0, gm.EmotPrefab.GetComponent<EmotManager>().PulsateGO.transform.childCount );
+        // Each tile starts its pulse at a random normalized time, whatever the clip's length.
+        Assert.All( tiles, tile => Assert.InRange( tile.pulseanim.time, 0f, 1f ) );
         foreach( EmotManager tile in tiles ) {
             Assert.Equal( e * 5f + 0.3f, tile.moveanim.speed, 4 );
             Assert.Equal( e, tile.pulseanim.GetFloat( "Blend" ) );
