@@ -132,7 +132,7 @@ public class GameManager : MonoBehaviour
         if( Dream > 2 ) Dream = 2;
         CurrentRoom = 0;
         Feeling = 10;
-        TargetEmotion = 1f - (float)Feeling / 10f;
+        TargetEmotion = 1f - Feeling / 10f;
         // Emotion jumps straight to the target so a new dream does not fade in from the old mood.
         Emotion = TargetEmotion;
         NextText = "";
@@ -277,7 +277,7 @@ public class GameManager : MonoBehaviour
         Feeling = Feeling + fc;
         if( Feeling < 0 ) Feeling = 0;
         if( Feeling > 10 ) Feeling = 10;
-        TargetEmotion = 1f - (float)Feeling / 10f;
+        TargetEmotion = 1f - Feeling / 10f;
         // Flags pick the next breath sound: below -2 scared, -1 and -2 surprise, above 2 calm,
         // others regular.
         if( fc < -2 ) { ScaredDirty = true; } else if( fc < 0 ) { SupriseDirty = true; }
