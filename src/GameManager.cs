@@ -273,24 +273,24 @@ public class GameManager : MonoBehaviour
 
         // The score of the chosen option moves Feeling; e.g. Feeling 10 with a -3 choice gives 7
         // and TargetEmotion 0.3.
-        int fc = Story[Dream,CurrentRoom].OptionScores[option];
-        Feeling = Feeling + fc;
+        int score = Story[Dream,CurrentRoom].OptionScores[option];
+        Feeling = Feeling + score;
         if( Feeling < 0 ) Feeling = 0;
         if( Feeling > 10 ) Feeling = 10;
         TargetEmotion = 1f - Feeling / 10f;
         // Flags pick the next breath sound: below -2 scared, -1 and -2 surprise, above 2 calm,
         // others regular.
-        if( fc < -2 ) { ScaredDirty = true; } else if( fc < 0 ) { SupriseDirty = true; }
-        if( fc > 2 ) { CalmDirty = true; } // else regular
+        if( score < -2 ) { ScaredDirty = true; } else if( score < 0 ) { SupriseDirty = true; }
+        if( score > 2 ) { CalmDirty = true; } // else regular
         NextText = Story[Dream,CurrentRoom].TransitionText[option];
         // Read TransitionText before changing CurrentRoom, because both index the room being left.
         CurrentRoom = Story[Dream,CurrentRoom].LeaveTo[option];
 
         // Non-negative scores go straight on, -1 and -2 show a mild upset and -3 or lower a strong
         // upset.
-        if( fc >= 0 ) {
+        if( score >= 0 ) {
             PreSetupNewRoom( 4 );
-        } else if( fc <= -3 ) {
+        } else if( score <= -3 ) {
             PreSetupNewRoom( 6 );
         } else {
             PreSetupNewRoom( 5 );
@@ -299,12 +299,12 @@ public class GameManager : MonoBehaviour
 
     public void LoginClicked() {
         ButtonClick.Play();
-        bool sc = true;
+        bool allPassed = true;
         // Every TestScript on the intro screen must pass before the story opens.
         foreach( TestScript ts in IntroContent.GetComponentsInChildren<TestScript>() ) {
-            if( !ts.CheckTest() ) sc = false;
+            if( !ts.CheckTest() ) allPassed = false;
         }
-        if( !sc ) {
+        if( !allPassed ) {
             return;
         }
         
@@ -423,8 +423,8 @@ public class GameManager : MonoBehaviour
             BeepTgt = Random.Range( MinBeep, MaxBeep );
             // Random.Range with ints excludes 15, so 13 in 15 beeps use the first clip and 2 in 15
             // the second.
-            int cr = Random.Range( 0, 15 );
-            BeepingSound.clip = Beeps[ cr < 13 ? 0 : 1 ];
+            int roll = Random.Range( 0, 15 );
+            BeepingSound.clip = Beeps[ roll < 13 ? 0 : 1 ];
             BeepingSound.Play();
             
         }
