@@ -283,14 +283,8 @@ namespace UnityEngine {
         public Color color = new Color( 1f, 1f, 1f );
     }
 
-    public struct AnimatorStateInfo {
-        public float length;
-    }
-
     public class Animator : Component {
         public float speed = 1f;
-        /// <summary>Length in seconds of the clip that the states play; the scene sets it.</summary>
-        public float clipLength = 1f;
         public string state;
         public float time;
         Dictionary<string, float> floats;
@@ -298,10 +292,6 @@ namespace UnityEngine {
         public void Play( string stateName, int layer, float normalizedTime ) {
             state = stateName;
             time = normalizedTime;
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo( int layer ) {
-            return new AnimatorStateInfo { length = clipLength };
         }
 
         public void SetFloat( string name, float value ) {

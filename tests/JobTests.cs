@@ -213,7 +213,6 @@ public class JobTests {
 
     [Fact]
     public void Job6_TilesShowTheDreamsGroupsByMood() {
-        gm.EmotPrefab.GetComponent<EmotManager>().pulseanim.clipLength = 2.5f;
         Login();
         Pick( 1, 3 );
         PlayerLoop.Frame( 1f );
@@ -222,7 +221,7 @@ public class JobTests {
         EmotManager[] tiles = gm.EmotsGO.GetComponentsInChildren<EmotManager>();
         Assert.Equal( 15, tiles.Length );
         Assert.Equal( 0, gm.EmotPrefab.GetComponent<EmotManager>().PulsateGO.transform.childCount );
-        // Each tile starts its pulse at a random normalized time, whatever the clip's length.
+        // Each tile starts its pulse at a random normalized time.
         Assert.All( tiles, tile => Assert.InRange( tile.pulseanim.time, 0f, 1f ) );
         foreach( EmotManager tile in tiles ) {
             Assert.Equal( e * 5f + 0.3f, tile.moveanim.speed, 4 );
